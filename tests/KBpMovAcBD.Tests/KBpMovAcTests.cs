@@ -206,7 +206,6 @@ namespace KBpMovAcBD.Tests
             this.servidor.Set_Appserver("localhost", this.port.ToString());
             this.Login();
             this.PerderConexion();
-            error = null;
             Assert.Equal(0, this.servidor.Procesar(new object[] { "p" }, out datos, out error));
             Assert.NotEmpty(error);
 
