@@ -5,7 +5,7 @@ namespace KBpMovAcBD
     [ComVisible(true), Guid("345455EC-343C-44F5-82C8-C8316A034D83")]
     public interface IKBpMovAc
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

@@ -18,8 +18,8 @@ namespace KBpMovAcBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -591,18 +591,18 @@ namespace KBpMovAcBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_host, this.g_port);
             
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1)
             {
                 throw new COMException(this.g_Txterror);
             }
         }
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
-            this.com = new ServiceWrapper<IKBpMovAcWCF>(valueA, valueB).Channel;
+            this.g_host = host;
+            this.g_port = port;
+            this.com = new ServiceWrapper<IKBpMovAcWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
