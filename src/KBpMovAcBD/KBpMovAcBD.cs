@@ -464,13 +464,6 @@ namespace KBpMovAcBD
             object[] vData1,arrData2;
             int result;
 
-            object[] vData1_,arrData2_;
-            int result_;
-
-            object[] vData1__, arrData2__;
-            int result__;
-
-            
             try
             {
                 vData1 = (object[])pDataIN;
@@ -485,18 +478,18 @@ namespace KBpMovAcBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                vData1_ = (object[])pDataIN;
-                result_ = this.com.EjecutarSQL(vData1_, out arrData2_, out pStError);
-                pDataOUT = arrData2_;
-                return result_;
+                vData1 = (object[])pDataIN;
+                result = this.com.EjecutarSQL(vData1, out arrData2, out pStError);
+                pDataOUT = arrData2;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                vData1__ = (object[])pDataIN;
-                result__ = this.com.EjecutarSQL(vData1__, out arrData2__, out pStError);
-                pDataOUT = arrData2__;
-                return result__;
+                vData1 = (object[])pDataIN;
+                result = this.com.EjecutarSQL(vData1, out arrData2, out pStError);
+                pDataOUT = arrData2;
+                return result;
             }
             catch (Exception e)
             {
@@ -543,12 +536,6 @@ namespace KBpMovAcBD
             object[] vData1, arrData2;
             int result;
 
-            object[] vData1_, arrData2_;
-            int result_;
-
-            object[] vData1__, arrData2__;
-            int result__;
-
             try
             {
                 vData1 = (object[])pDataIn;
@@ -564,18 +551,18 @@ namespace KBpMovAcBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                vData1_ = (object[])pDataIn;
-                result_ = this.com.Progreso(vData1_, out arrData2_, out pStError);
-                pDataOut = arrData2_;
-                return result_;
+                vData1 = (object[])pDataIn;
+                result = this.com.Progreso(vData1, out arrData2, out pStError);
+                pDataOut = arrData2;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                vData1__ = (object[])pDataIn;
-                result__ = this.com.Progreso(vData1__, out arrData2__, out pStError);
-                pDataOut = arrData2__;
-                return result__;
+                vData1 = (object[])pDataIn;
+                result = this.com.Progreso(vData1, out arrData2, out pStError);
+                pDataOut = arrData2;
+                return result;
             }
             catch (Exception e)
             {
