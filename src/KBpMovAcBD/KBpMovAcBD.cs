@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.ServiceModel.Description;
 using KactusDiscovery;
 using KBpMovAcBD.ServiceReference;
 
@@ -82,7 +81,7 @@ namespace KBpMovAcBD
 
             object[] vParam;
 
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 vParam = (object[])Params;
             }
@@ -413,8 +412,7 @@ namespace KBpMovAcBD
             try
             {
                 object[] vData1 = (object[])pDataIN;
-                int result = this.com.GenerarRMT(vData1);
-                return result;
+                return this.com.GenerarRMT(vData1);
             }
             catch (FaultException fe)
             {
